@@ -83,8 +83,8 @@ public static class Program
     {
         string[] words = (action ?? "").Trim().Split(' ', 2);
         string arg = words.Length > 1 ? words[1] : "";
-        TimePreset preset = Shown(timer.transTimePresetRoot).Select(t => t.GetComponent<TimePreset>())
-            .FirstOrDefault(p => p != null && p.presetNumber.ToString() == arg);
+        TimePreset preset = words.Length < 2 ? null : Shown(timer.transTimePresetRoot)
+            .Select(t => t.GetComponent<TimePreset>()).FirstOrDefault(p => p != null && p.presetNumber.ToString() == arg);
         switch (words[0])
         {
             case "type" when timer.input.gameObject.activeInHierarchy:
@@ -143,9 +143,14 @@ public static class Program
                 ? ((Text)timer.input.placeholder).text + " (placeholder)" : timer.input.text));
         }
         screen.AppendLine("presets:" + string.Concat(Shown(timer.transTimePresetRoot).Select(t =>
-            t == timer.transTimePresetAddBtn ? " [+]" : $" [{t.GetComponent<TimePreset>().presetNumber}: {t.GetComponent<TimePreset>().text.text}]")));
+            t == timer.transTimePresetAddBtn ? " [+]" : Label(t.GetComponent<TimePreset>()))));
         screen.Append($"window: {Screen.width}x{Screen.height} {Screen.fullScreenMode}");
         return screen.ToString();
+    }
+
+    private static string Label(TimePreset preset)
+    {
+        return $" [{preset.presetNumber}: {preset.text.text}]";
     }
 
     private static IEnumerable<Transform> Shown(Transform row)
