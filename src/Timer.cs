@@ -308,7 +308,7 @@ public class Timer : MonoBehaviour
         {
             text = input.placeholder.GetComponent<Text>().text;
         }
-        if (ParseTime(text))
+        if (ParseTime(text) && (int)remainTime > 0)
         {
             preset.Save((int)remainTime);
         }

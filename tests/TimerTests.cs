@@ -106,6 +106,8 @@ public class TimerTests
         Run("apply 1");
         Assert.Equal("1:05", timer.input.text);
         Assert.Equal("01:05", Leds());
+        Run("type 0");
+        Run("save 1");
         Run("type 30");
         Run("save 2");
         Assert.Equal("presets: [1: 1:05] [2: 0:30] [+]", Presets());
