@@ -256,7 +256,7 @@ public class Timer : MonoBehaviour
                 float sec;
                 if (float.TryParse(splits[0], out sec))
                 {
-                    if (sec >= 6000)
+                    if (sec < 0 || sec >= 6000)
                     {
                         return false;
                     }

@@ -46,7 +46,7 @@ public class TimerTests
             Assert.Equal("01:30", Leds());
             Assert.True(timer.playBtn.interactable);
         }
-        foreach (string text in new[] { "abc", "1:75", "6000" })
+        foreach (string text in new[] { "abc", "1:75", "6000", "-5" })
         {
             Run("type " + text);
             Assert.False(timer.playBtn.interactable, text);
