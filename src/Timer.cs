@@ -50,6 +50,10 @@ public class Timer : MonoBehaviour
         {
             prevWindowedResolution = new Vector2(Screen.width, Screen.height);
         }
+        else
+        {
+            prevWindowedResolution = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
+        }
 
         InitTimePreset();
         SetState(State.Stop);
