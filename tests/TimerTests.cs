@@ -76,10 +76,11 @@ public class TimerTests
     [Fact]
     public void CountdownEndsWithBeepAtOneAndChimeAtZero()
     {
-        Run("type 2");
-        Run("play", 2.2);
+        // 1.5 s, so that the first frame is in second 1 even when no time has passed since play.
+        Run("type 1.5");
+        Run("play", 2);
         Assert.Equal("sound: beep\nsound: chime\n", speaker.ToString());
-        Assert.Equal("00:02", Leds());
+        Assert.Equal("00:01", Leds());
         Assert.True(timer.playBtn.interactable);
         Assert.True(timer.imgResume.activeSelf);
     }
